@@ -640,13 +640,13 @@ namespace C_PSRenamer
 
         /// <summary>
         /// Builds, for example, "2/3 Stilvorlagendatei wird gelesen :" plus the quoted file name on
-        /// a new line. A name without a backslash shows empty quotes.
+        /// a new line. A name without a directory separator shows empty quotes.
         /// </summary>
         private static void SetProBarTextfromFileCount(int zaehler, int summe, string vorText, string dateiName)
         {
             var suchString = "";
-            if (dateiName.Contains("\\"))
-                suchString = dateiName.Substring(dateiName.LastIndexOf("\\") + 1);
+            if (dateiName.Contains(Path.DirectorySeparatorChar.ToString()))
+                suchString = dateiName.Substring(dateiName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
             suchString = ("      \"" + suchString + "\"");
 
             _probarText = zaehler + "/" + summe + vorText + suchString;

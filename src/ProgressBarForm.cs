@@ -21,7 +21,9 @@ namespace C_PSRenamer
         {
             InitializeComponent();
             // The worker starts in the constructor, before ShowDialog, so the bar animates as soon
-            // as the form exists.
+            // as the form exists. The handle is made here, on the form's own thread, so the worker's
+            // events can be handed to it before ShowDialog.
+            CreateHandle();
             ProgressBarStart();
         }
 
@@ -49,13 +51,17 @@ namespace C_PSRenamer
 
         private void BackgroundWorker1ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
+            // Mono raises the worker's events on another thread than the form's; hand them over.
+            if (InvokeRequired) { BeginInvoke(new ProgressChangedEventHandler(BackgroundWorker1ProgressChanged), sender, e); return; }
             progressBar1.Value = e.ProgressPercentage;
         }
 
         private void BackgroundWorker1RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (InvokeRequired) { BeginInvoke(new RunWorkerCompletedEventHandler(BackgroundWorker1RunWorkerCompleted), sender, e); return; }
             // Hiding the modal form ends its ShowDialog call in ThreadProg, which lets that thread
-            // finish.
+            // finish. Mono enables the forms that ShowDialog disabled only for a DialogResult.
+            DialogResult = DialogResult.OK;
             this.Hide();
         }
 
