@@ -22,6 +22,7 @@ namespace ExampleHost
         private readonly List<IExtensionApplication> _extensions = new List<IExtensionApplication>();
         private readonly Dictionary<string, MethodInfo> _commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<Type, object> _instances = new Dictionary<Type, object>();
+        private static bool _pumping;
 
         /// <summary>Sets up the stand-in as the CAD host has it when a plug-in loads.</summary>
         public static void SetUp(string projectFile, Version version)
@@ -30,6 +31,9 @@ namespace ExampleHost
             AcadApplication.Version = version;
             AcadApplication.DocumentManager.MdiActiveDocument = new Document();
             ProjectBaseServices.Service.ProjectManager.CurrentProjectFile = projectFile;
+            // The host's thread has its message queue when a plug-in loads; Mono starts no timer
+            // on a thread without one.
+            Application.DoEvents();
         }
 
         /// <summary>
@@ -39,6 +43,8 @@ namespace ExampleHost
         /// </summary>
         private static void KeepSharedSyncContextPumping()
         {
+            if (_pumping) return;
+            _pumping = true;
             var ready = new ManualResetEvent(false);
             var pump = new Thread(() =>
             {
