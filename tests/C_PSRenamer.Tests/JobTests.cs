@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -13,37 +11,10 @@ namespace C_PSRenamer.Tests
     {
         private const string LoadMessage = "Das Programm \"PSRENAMER\" wurde geladen. Aufruf mit Befehl: PSRENAMER";
 
-        /// <summary>
-        /// Loads the plug-in on a thread of its own, whose timers are only its own, and pumps its
-        /// messages for 2.5 seconds; returns what the editor wrote.
-        /// </summary>
-        internal static string LoadAndPump(Ui ui, string projectFile, Version version)
-        {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            Exception failure = null;
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    ui.Load(projectFile, version);
-                    var until = DateTime.Now.AddSeconds(2.5);
-                    while (DateTime.Now < until) Application.DoEvents();
-                }
-                catch (Exception e) { failure = e; }
-            });
-            thread.Start();
-            thread.Join();
-            Console.SetOut(console);
-            if (failure != null) throw failure;
-            return output.ToString();
-        }
-
         [Fact]
         public void Loading_PrintsTheLoadMessageOnceTheEditorIsReady()
         {
-            var output = LoadAndPump(new Ui(), null, new Version(19, 1));
+            var output = new Ui().LoadAndPump(null, new Version(19, 1));
             Assert.Single(Regex.Matches(output, Regex.Escape(LoadMessage)).Cast<Match>());
         }
 

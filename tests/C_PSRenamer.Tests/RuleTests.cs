@@ -11,8 +11,8 @@ namespace C_PSRenamer.Tests
         public void VersionCheck_RefusesAnotherVersionAndOneThatDoesNotParse()
         {
             var ui = new Ui();
-            var output = JobTests.LoadAndPump(ui, null, new Version(20, 0));
-            output += JobTests.LoadAndPump(ui, null, new Version(1, 2, 3));
+            var output = ui.LoadAndPump(null, new Version(20, 0));
+            output += ui.LoadAndPump(null, new Version(1, 2, 3));
             Assert.Equal(new[]
             {
                 "Falsche AutocadArchitecture-Version:\nPROSTILREN wurde nicht gestartet :\n\nDie Version : 20.0 wird nicht unterstützt!",

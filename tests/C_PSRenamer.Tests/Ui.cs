@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using ExampleHost;
 using Xunit;
 
@@ -57,6 +59,33 @@ namespace C_PSRenamer.Tests
         {
             PluginHost.SetUp(projectFile, version ?? new Version(19, 1));
             Run(() => Host = new PluginHost(typeof(ProStilRenProg).Assembly.Location));
+        }
+
+        /// <summary>
+        /// Loads the plug-in on a thread of its own, whose timers are only its own, and pumps its
+        /// messages for 2.5 seconds; returns what the editor wrote.
+        /// </summary>
+        public string LoadAndPump(string projectFile, Version version)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    Load(projectFile, version);
+                    var until = DateTime.Now.AddSeconds(2.5);
+                    while (DateTime.Now < until) Application.DoEvents();
+                }
+                catch (Exception e) { failure = e; }
+            });
+            thread.Start();
+            thread.Join();
+            Console.SetOut(console);
+            if (failure != null) throw failure;
+            return output.ToString();
         }
 
         /// <summary>Types PSRENAMER; the steps run one a timer tick on the open dialog.</summary>
