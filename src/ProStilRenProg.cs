@@ -355,7 +355,7 @@ namespace C_PSRenamer
                 }
 
                 var indexAlt = DialogFenster.Box_StilNamen.Items.IndexOf(stilNameAlt);
-                DialogFenster.Box_StilNamen.Items[indexAlt] = stilNameNeu;
+                if (indexAlt >= 0) DialogFenster.Box_StilNamen.Items[indexAlt] = stilNameNeu;
                 DialogFenster.Box_StilNamen.Update();
 
 

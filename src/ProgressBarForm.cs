@@ -36,12 +36,13 @@ namespace C_PSRenamer
         {
             while (!ProStilRenProg.ThreadStop)
             {
-                progressBar1.Style = ProgressBarStyle.Marquee;
+                // The worker runs on another thread than the form's; the bar is changed on the form's.
+                progressBar1.BeginInvoke(new MethodInvoker(() => progressBar1.Style = ProgressBarStyle.Marquee));
                 for (int loop = 1; loop <= 100; loop++)
                 {
                     System.Threading.Thread.Sleep(15);
                     backgroundWorker1.ReportProgress(loop);
-                    progressBar1.Invalidate();
+                    progressBar1.BeginInvoke(new MethodInvoker(progressBar1.Invalidate));
                     // Setting the counter to 100 ends the inner loop after this step, so the bar
                     // reacts to ThreadStop within about 15 ms instead of finishing a full cycle.
                     if (ProStilRenProg.ThreadStop) loop = 100;

@@ -67,6 +67,8 @@ namespace C_PSRenamer.Tests
             ui.Psrenamer(d => Ui.Click(d, "AEC_WALL_STYLE"),
                 d => d.Box_StilNamen.SelectedItem = "Beton 200",
                 d => { d.StilName_Neu.Text = "Beton 250"; d.Button_Rename.PerformClick(); },
+                // The old name stays in its field; a second rename finds it nowhere and changes nothing.
+                d => { d.StilName_Neu.Text = "Beton 300"; d.Button_Rename.PerformClick(); },
                 d => items = Ui.Items(d));
             Assert.Equal(new[] { "Beton 250", "Mauerwerk 240", "Trockenbau 100" }, items);
             Assert.Equal(new[] { "[AEC_WALL_STYLES]", "Mauerwerk 240", "Beton 250", "[AEC_DOOR_STYLES]", "Drehtür", "[AEC_SLAB_STYLES]" }, ui.Read("Standards/A.dwg"));
