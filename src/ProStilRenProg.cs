@@ -337,8 +337,8 @@ namespace C_PSRenamer
 
 
                 var indexproBar = 1;
-                // Templates are renamed first, then the list entry, then every project drawing.
-                // Each file gets its own progress window.
+                // Templates are renamed first, then the list entry (if the old name is still
+                // listed), then every project drawing. Each file gets its own progress window.
                 foreach (string fileNam in StilDateiNamen)
                 {
                     var filename = fileNam;
