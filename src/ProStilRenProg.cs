@@ -205,10 +205,8 @@ namespace C_PSRenamer
             var AnzLocked = new StringCollection();
             // All locked template files are collected first and then reported together in one
             // message.
-            foreach (string fileNam in StilDateiNamen)
+            foreach (string filename in StilDateiNamen)
             {
-                var filename = fileNam;
-
                 if (IsFileLocked(filename)) AnzLocked.Add(filename);
             }
 
@@ -220,10 +218,8 @@ namespace C_PSRenamer
             }
             //..end
 
-            foreach (string fileNam in StilDateiNamen)
+            foreach (string filename in StilDateiNamen)
             {
-                var filename = fileNam;
-
                 SetProBarTextfromFileCount(indexproBar, StilDateiNamen.Count, " Stilvorlagendatei wird gelesen :\n", filename);
                 ThreadRun();
 
@@ -313,17 +309,15 @@ namespace C_PSRenamer
                 var anzLocked = new StringCollection();
                 // All templates and project drawings are checked before anything is written. If
                 // any is locked, no file is changed.
-                foreach (string fileNam in StilDateiNamen)
+                foreach (string filename in StilDateiNamen)
                 {
-                    var filename = fileNam;
                     if (IsFileLocked(filename)) anzLocked.Add(filename);
                 }
 
                 var ProjFileCol = GetProjektDateien();
 
-                foreach (string fileNam in ProjFileCol)
+                foreach (string filename in ProjFileCol)
                 {
-                    var filename = fileNam;
                     if (IsFileLocked(filename)) anzLocked.Add(filename);
                 }
 
@@ -339,9 +333,8 @@ namespace C_PSRenamer
                 var indexproBar = 1;
                 // Templates are renamed first, then the list entry (if the old name is still
                 // listed), then every project drawing. Each file gets its own progress window.
-                foreach (string fileNam in StilDateiNamen)
+                foreach (string filename in StilDateiNamen)
                 {
-                    var filename = fileNam;
                     SetProBarTextfromFileCount(indexproBar, StilDateiNamen.Count, " Stilvorlagendatei wird aktualisiert :\n", filename);
 
                     ThreadStop = false;
@@ -360,9 +353,8 @@ namespace C_PSRenamer
 
 
                 indexproBar = 1;
-                foreach (string fileNam in ProjFileCol)
+                foreach (string filename in ProjFileCol)
                 {
-                    var filename = fileNam;
                     SetProBarTextfromFileCount(indexproBar, ProjFileCol.Count, " Projektdatei wird aktualisiert :\n", filename);
 
 
@@ -581,9 +573,8 @@ namespace C_PSRenamer
 
             var anzWhoHasInfo = new StringCollection();
 
-            foreach (string fileNam in lockedfiles)
+            foreach (string filename in lockedfiles)
             {
-                var filename = fileNam;
                 Autodesk.AutoCAD.ApplicationServices.WhoHasInfo inf = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetWhoHasInfo(filename);
                 // Files without a user name are skipped, so read-only files add no user entry.
                 // Each "computer: user" pair is listed once.
@@ -599,9 +590,8 @@ namespace C_PSRenamer
             var schreibgesch = "schreibgeschützt! " +
                 "\nBitte bei ALLEN Projektdateien den Schreibschutz entfernen.";
             var allFilesText = "Folgende Dateien sind betroffen :";
-            foreach (string fileNam in lockedfiles)
+            foreach (string filename in lockedfiles)
             {
-                var filename = fileNam;
                 allFilesText = allFilesText + "\n" + filename;
             }
 
@@ -616,8 +606,7 @@ namespace C_PSRenamer
                 weitereNutzer = "Bei diesen Nutzer sind Projektdateien geöffnet:";
                 foreach (string nutzer in anzWhoHasInfo)
                 {
-                    var name = nutzer;
-                    weitereNutzer = weitereNutzer + "\n" + name;
+                    weitereNutzer = weitereNutzer + "\n" + nutzer;
                 }
 
                 // If any user has a file open, the message asks to close drawings instead of
