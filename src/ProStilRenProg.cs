@@ -247,24 +247,22 @@ namespace C_PSRenamer
             var lbx = (ListBox)sender;
             try
             {
-                string stilName;
                 // A click on an empty area leaves SelectedItem null, so ToString throws and the
                 // catch clears both fields.
-                DialogFenster.StilName_Alt.Text = stilName = lbx.SelectedItem.ToString();
+                var stilName = lbx.SelectedItem.ToString();
+                DialogFenster.StilName_Alt.Text = stilName;
                 DialogFenster.StilName_Neu.Text = stilName;
             }
             catch
             {
-                string stilName;
-                DialogFenster.StilName_Alt.Text = stilName = "";
-                DialogFenster.StilName_Neu.Text = stilName;
+                DialogFenster.StilName_Alt.Text = "";
+                DialogFenster.StilName_Neu.Text = "";
             }
         }
 
 
         private void ButtonRenameClick(object sender, EventArgs e)
         {
-            var stilDateiNamen = StilDateiNamen;
             string stilNameAlt = DialogFenster.StilName_Alt.Text;
             string stilNameNeu = DialogFenster.StilName_Neu.Text;
 
@@ -283,7 +281,7 @@ namespace C_PSRenamer
             }
 
             // Nothing happens until a style group with template files has been loaded.
-            if (stilDateiNamen.Count == 0) return;
+            if (StilDateiNamen.Count == 0) return;
             
             if (StilNamen.Count == 0)
             {
@@ -433,8 +431,7 @@ namespace C_PSRenamer
 
         private void OpenStilDatei(string stilDateiName)
         {
-            var FileLocked = IsFileLocked(stilDateiName);
-            if (FileLocked) return;
+            if (IsFileLocked(stilDateiName)) return;
 
 
             // The active document is locked while a side database is read. CloseInput(true) loads
@@ -469,8 +466,7 @@ namespace C_PSRenamer
 
         private void RenameStile(string fileName, string stilNameAlt, string stilNameNeu)
         {
-            var FileLocked = IsFileLocked(fileName);
-            if (FileLocked)
+            if (IsFileLocked(fileName))
             {
                 System.Windows.MessageBox.Show("\nDie Datei :\n" + fileName + "\nkann nicht geöffnet werden!");
                 return;
@@ -656,9 +652,8 @@ namespace C_PSRenamer
                 ThreadStop = true;
                 return;
             }
-            ThreadStart delegateThread = ThreadProg;
             // A new thread is created for every file. It ends when its form is hidden.
-            var myThread = new Thread(delegateThread);
+            var myThread = new Thread(ThreadProg);
             myThread.Start();
         }
 
