@@ -571,7 +571,7 @@ namespace C_PSRenamer
 
             foreach (string filename in lockedfiles)
             {
-                Autodesk.AutoCAD.ApplicationServices.WhoHasInfo inf = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetWhoHasInfo(filename);
+                WhoHasInfo inf = Application.GetWhoHasInfo(filename);
                 // Files without a user name are skipped, so read-only files add no user entry.
                 // Each "computer: user" pair is listed once.
                 if (string.IsNullOrEmpty(inf.UserName) || string.IsNullOrWhiteSpace(inf.UserName))
