@@ -223,8 +223,7 @@ namespace C_PSRenamer
                 SetProBarTextfromFileCount(indexproBar, StilDateiNamen.Count, " Stilvorlagendatei wird gelesen :\n", filename);
                 ThreadRun();
 
-                // The existing comment holds: names from every template file are merged into
-                // StilNamen, without duplicates.
+                // Names from every template file are merged into StilNamen, without duplicates.
                 OpenStilDatei(filename); //sammelt dabei die Stilnamen..
 
                 // Stops this file's progress window. The 100 ms pause is longer than the 15 ms
