@@ -628,12 +628,12 @@ namespace C_PSRenamer
         /// </summary>
         private static void SetProBarTextfromFileCount(int zaehler, int summe, string vorText, string dateiName)
         {
-            var suchString = "";
+            var dateiAnzeige = "";
             if (dateiName.Contains(Path.DirectorySeparatorChar.ToString()))
-                suchString = dateiName.Substring(dateiName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
-            suchString = ("      \"" + suchString + "\"");
+                dateiAnzeige = dateiName.Substring(dateiName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+            dateiAnzeige = "      \"" + dateiAnzeige + "\"";
 
-            _probarText = zaehler + "/" + summe + vorText + suchString;
+            _probarText = zaehler + "/" + summe + vorText + dateiAnzeige;
         }
 
         internal static volatile bool ThreadStop;
